@@ -71,7 +71,7 @@ public class Scene {
 		Send("Awake");
 		Send("Start");
 		Console.WriteLine("Body vertices: " + string.Join(" ", body.GetComponent<MeshFilter>().mesh.vertices));
-		Console.WriteLine("Hidden: " + string.Join(" ", GameObject.all.SelectMany(g => g.GetComponentsInChildren<Renderer>()).Distinct().Where(r => !r.enabled).Select(r => r.name)));
+		Console.WriteLine("Hidden: " + string.Join(" ", GameObject.all.Select(g => g.GetComponent<Renderer>()).Where(r => r && !r.enabled).Select(r => r.name)));
 	}
 
 	static Texture2D Blank(string name) => new Texture2D(512, 256) { name = name };
