@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using System.Linq;
 using UnityEngine;
-using FOG2.Events;
 
 // Plays the engine's part: builds the scene in code, then runs a frame for each "frame" line.
 public class Scene {
