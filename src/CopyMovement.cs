@@ -21,7 +21,7 @@ public class CopyMovement : MonoBehaviour {
 		// Offsets are captured once here, so moving "from" later keeps the same relative
 		// placement.
 		dp0 = gameObject.transform.position - from.transform.position;
-		dr0 = gameObject.transform.rotation.eulerAngles - from.transform.rotation.eulerAngles;
+		dr0 = (Quaternion.Inverse(from.transform.rotation) * gameObject.transform.rotation).eulerAngles;
 		
 		if(makeOriginalInvisible) {
 			from.gameObject.GetComponent<MeshRenderer>().enabled = false;
@@ -59,8 +59,8 @@ public class CopyMovement : MonoBehaviour {
 			gameObject.transform.position = from.transform.position + dp0;
 		}
 		if(rotation) {
-			gameObject.transform.rotation = Quaternion.Euler(
-				from.transform.rotation.eulerAngles + (offsetRotation?dr0 : Vector3.zero));
+			gameObject.transform.rotation = from.transform.rotation * Quaternion.Euler(
+				offsetRotation?dr0 : Vector3.zero);
 		}
 	}
 }

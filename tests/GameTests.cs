@@ -169,6 +169,8 @@ public class GameTests {
 		CopyMovement follow = scene.body.GetComponent<CopyMovement>();
 		Run("car 5 1 3 0 45 0", "frame");
 		Assert.Equal("(5.00, 2.00, 3.00) (0.00, 135.00, 0.00)", scene.body.transform.position + " " + scene.body.transform.eulerAngles);
+		Run("car 5 1 3 30 45 0", "frame");
+		Assert.Equal("(0.00, 135.00, 30.00)", scene.body.transform.eulerAngles.ToString());
 		follow.offsetRotation = false;
 		follow.position = false;
 		Run("car 0 1 0 0 30 0", "frame");
