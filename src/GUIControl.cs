@@ -11,11 +11,9 @@ public class GUIControl : MonoBehaviour {
 	public MobileCarController.TouchButton camera;
 	
 	/// <summary>
-	/// Screen size is read when the component is constructed, so a later resize or rotation does
-	/// not move the menu.
+	/// Screen size is read at Start, so a later resize or rotation does not move the menu.
 	/// </summary>
-	protected Rect menuRect = new Rect(Screen.width * 0.05f, Screen.height * 0.05f, 
-		Screen.width * 0.9f, Screen.height * 0.9f);
+	protected Rect menuRect;
 	
 	protected CarDynamics dynamix;
 	
@@ -54,6 +52,8 @@ public class GUIControl : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
+		menuRect = new Rect(Screen.width * 0.05f, Screen.height * 0.05f, 
+			Screen.width * 0.9f, Screen.height * 0.9f);
 		
 		worldCollider = world.GetComponent<MeshCollider>();
 		carControls = car.GetComponentsInChildren<CarController>();
