@@ -264,14 +264,14 @@ public class GUIControl : MonoBehaviour {
 			quitButtonRect.yMin - pad - quitButtonRect.width/2,quitButtonRect.width/2,
 			quitButtonRect.width/2);
 		Rect fullTitleRect = new Rect(menuRect.xMin, 0, menuRect.width * 0.9f,
-			((float)Title.height/(float)Title.width)*menuRect.width*0.9f);
+			((float)Title.height/Title.width)*menuRect.width*0.9f);
 		Rect fullTitleRectPause = new Rect(0, menuRect.yMin/2, menuRect.width * 0.7f,
-			((float)Title.height/(float)Title.width)*menuRect.width*0.7f);
+			((float)Title.height/Title.width)*menuRect.width*0.7f);
 
 		GUI.skin.button.font = menuFont;
 
 		// Font size scales with button height and screen aspect, so wider screens get larger text.
-		GUI.skin.button.fontSize = (int)(buttonRect.height/3*((float)Screen.width/(float)Screen.height)/1.6f);
+		GUI.skin.button.fontSize = (int)(buttonRect.height/3*((float)Screen.width/Screen.height)/1.6f);
 
 		switch(state) {
 		case GameState.Menu:
@@ -326,9 +326,9 @@ public class GUIControl : MonoBehaviour {
 		
 		// A square ad area is sized from menu width, corrected by the screen aspect against 1.6,
 		// and placed at the bottom of the menu.
-		Rect adRect = new Rect(0.1f*menuRect.width/2,menuRect.height - 0.9f*menuRect.width/2*1.6f/((float)Screen.width/(float)Screen.height),
-			0.8f*menuRect.width/2*1.6f/((float)Screen.width/(float)Screen.height),
-			0.8f*menuRect.width/2*1.6f/((float)Screen.width/(float)Screen.height));
+		Rect adRect = new Rect(0.1f*menuRect.width/2,menuRect.height - 0.9f*menuRect.width/2*1.6f/((float)Screen.width/Screen.height),
+			0.8f*menuRect.width/2*1.6f/((float)Screen.width/Screen.height),
+			0.8f*menuRect.width/2*1.6f/((float)Screen.width/Screen.height));
 		hasBeenShownBefore = Global.drawInHouseAd(adRect,hasBeenShownBefore);
 		
 	}
