@@ -72,13 +72,12 @@ public class GUIControl : MonoBehaviour {
 		
 		DisableControls();
 		
-		IAS.OnAdReceived += new System.EventHandler<EventAdArgs>(OnInHouseAd);
+		IAS.OnAdReceived += OnInHouseAd;
 		
 		adTextures = new Texture2D[8];
 		
 		if(toMakeInvisible) {
-			Renderer[] mrs = toMakeInvisible.GetComponentsInChildren<Renderer>();
-			foreach(Renderer mr in mrs) {
+			foreach(Renderer mr in toMakeInvisible.GetComponentsInChildren<Renderer>()) {
 				mr.enabled = false;
 			}
 		}
